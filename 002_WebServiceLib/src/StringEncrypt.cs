@@ -3,9 +3,9 @@ using System.Text;
 using System.Security.Cryptography;
 using System.IO;
 
-namespace EVSAREL
+namespace WebServiceLib
 {
-    class StringEncrypt
+    public class StringEncrypt
     {
         #region 数据加密常量
         private static string txtIV = "CAcGBQQDAgE=";
