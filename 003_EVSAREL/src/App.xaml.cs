@@ -4,7 +4,7 @@ using System.Windows;
 using System.Text;
 using System.IO;
 using System.Diagnostics;
-using Common.ProductConfig;
+using static Common.ProductConfig;
 using System.Reflection;
 using System.Net;
 using System.Xml;

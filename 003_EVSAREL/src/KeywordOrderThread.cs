@@ -18,7 +18,7 @@ using System.Windows.Interop;
 using System.Security.Cryptography;
 using System.ComponentModel;
 using System.Net.Cache;
-using Common.ProductConfig;
+using static Common.ProductConfig;
 
 namespace EVSAREL
 {

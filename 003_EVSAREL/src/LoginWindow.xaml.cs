@@ -1,6 +1,5 @@
 using System;
 using Common;
-using Common.Widget;
 using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -103,7 +102,7 @@ namespace EVSAREL
                 ClientInfo clientinfo = null;
                 try
                 {
-                    ServerResult result = CMSServerService.GetSiteInfo(domain, ref clientinfo);
+                    ServerResult result = CMSServerService.GetSiteInfo(domain, out clientinfo);
                     if (result.ReturnVal == 1)
                     {
                         if (clientinfo.SerialNumber == serialnum)

@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using WebServiceLib;
 using EVSAREL.Pages;
-using EVSAREL.Menus;
 
 using SkinLib.Windows.Controls;
 using System.Reflection;
@@ -21,7 +20,7 @@ namespace EVSAREL
     public partial class MainWindow : ModernWindow
     {
         public static Config appConfig = null;
-        public static ClientInfo clientInfo = null;
+        public static WebServiceLib.ClientInfo clientInfo = null;
         public static Version ProgramVersion;
 
 

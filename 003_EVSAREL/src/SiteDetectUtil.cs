@@ -607,7 +607,7 @@ namespace EVSAREL
             {
                 string Domain = Param as string;
                 ClientInfo m_ret = new ClientInfo();
-                ServerResult m_val = CMSServerService.GetSiteInfo(Domain, ref m_ret);
+                ServerResult m_val = CMSServerService.GetSiteInfo(Domain, out m_ret);
                 if (m_val.ReturnVal == 1)
                 {
                     r.DetectResultInfo = "域名到期时间：" + m_ret.RegisterDate.AddYears(m_ret.PurchaseYear).ToString("yyyy-MM-dd");

@@ -1,0 +1,106 @@
+using System.IO.Compression;
+using EVSAREL;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>
+    /// The site detect job's checks against sites served on loopback: www.good.test has robots.txt,
+    /// gzip, images with alt and a 301 from good.test; www.poor.test has none of them.
+    /// </summary>
+    public class SiteDetectUtilTests
+    {
+        static TestSite Sites()
+        {
+            return new TestSite((request, response) =>
+            {
+                string host = request.Url.Host;
+                bool good = host.EndsWith("good.test");
+                if (host == "www.down.test")
+                {
+                    response.StatusCode = 500;
+                }
+                else if (request.Url.AbsolutePath == "/robots.txt")
+                {
+                    if (good) TestSite.Write(response, "User-agent: *");
+                    else response.StatusCode = 404;
+                }
+                else if (host == "good.test")
+                {
+                    response.StatusCode = 301;
+                    response.RedirectLocation = "http://www.good.test/";
+                }
+                else if (good)
+                {
+                    response.AddHeader("Content-Encoding", "gzip");
+                    using (var zip = new GZipStream(response.OutputStream, CompressionMode.Compress, true))
+                    {
+                        byte[] body = System.Text.Encoding.UTF8.GetBytes("<a href=\"/\"><img src=\"a.png\" alt=\"A\"></a>");
+                        zip.Write(body, 0, body.Length);
+                    }
+                }
+                else
+                {
+                    TestSite.Write(response, "<a href=\"/\"><img src=\"a.png\"></a><a href=\"/b\"><img src=\"b.png\" alt=\"B\"></a>");
+                }
+            });
+        }
+
+        [Fact]
+        public void HttpStatusIsSuccessOnlyForA200Page()
+        {
+            using (Sites())
+            {
+                Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.HTTPStatus("www.poor.test").DetectResult);
+                Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.HTTPStatus("www.down.test").DetectResult);
+            }
+        }
+
+        [Fact]
+        public void RobotsExistsFollowsRobotsTxt()
+        {
+            using (Sites())
+            {
+                Assert.Equal("存在", SiteDetectUtil.RobotsExists("www.good.test").DetectResultInfo);
+                SiteDetectResult missing = SiteDetectUtil.RobotsExists("www.poor.test");
+                Assert.Equal("不存在", missing.DetectResultInfo);
+                Assert.Equal(SiteDetectResultEnum.Warn, missing.DetectResult);
+            }
+        }
+
+        [Fact]
+        public void GZipEnabledFollowsContentEncoding()
+        {
+            using (Sites())
+            {
+                Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.GZipEnabled("www.good.test").DetectResult);
+                Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.GZipEnabled("www.poor.test").DetectResult);
+            }
+        }
+
+        [Fact]
+        public void IndexImgAltWarnsWhenAnImageHasNoAlt()
+        {
+            using (new TestSite((request, response) => TestSite.Write(response, "<a href=\"/\"><img src=\"a.png\" alt=\"A\"></a>")))
+            {
+                Assert.Equal("是", SiteDetectUtil.IndexImgAlt("www.good.test").DetectResultInfo);
+            }
+            using (Sites())
+            {
+                Assert.Equal("否", SiteDetectUtil.IndexImgAlt("www.poor.test").DetectResultInfo);
+            }
+        }
+
+        [Fact]
+        public void MovedPermanentlyFollowsTheRootDomainsRedirect()
+        {
+            using (Sites())
+            {
+                Assert.Equal("是", SiteDetectUtil.MovedPermanently("www.good.test").DetectResultInfo);
+                SiteDetectResult none = SiteDetectUtil.MovedPermanently("www.poor.test");
+                Assert.Equal("否", none.DetectResultInfo);
+                Assert.Equal(SiteDetectResultEnum.Warn, none.DetectResult);
+            }
+        }
+    }
+}
