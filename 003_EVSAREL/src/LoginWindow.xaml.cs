@@ -39,6 +39,11 @@ namespace EVSAREL
                 DomainName.Text = MainWindow.appConfig.DomainName;
                 SerialNumber.Text = MainWindow.appConfig.SerialNumber;
             }
+            //自动登录：窗口打开后自动开始登录
+            if (AutoLogin.IsChecked == true)
+            {
+                ContentRendered += (s, e) => LoginButton_Click(LoginButton, null);
+            }
         }
 
         private void LoginButton_Click(object sender, RoutedEventArgs e)

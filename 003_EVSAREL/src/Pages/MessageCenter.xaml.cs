@@ -28,6 +28,11 @@ namespace EVSAREL.Pages
         {
             InitializeComponent();
             MessageResult.ItemsSource = Result;
+            //没有保存消息中心账户时，先设置账户
+            if (string.IsNullOrEmpty(MainWindow.appConfig.AdminName))
+            {
+                new MessageCenterUser().ShowDialog();
+            }
             this.thread = new System.Action(ListMessageThread);
             this.thread.BeginInvoke(null, null);
         }
