@@ -63,6 +63,7 @@ namespace EVSAREL
                 catch (Exception E)
                 {
                     MessageBox.Show("无法启动更新程序，请重新安装软件！\r\n错误信息："+E.Message, "启动更新失败", MessageBoxButton.OK, MessageBoxImage.Error);
+                    Shutdown();
                 }
             }
             else

@@ -11,7 +11,7 @@ namespace EVSAREL
 {
     /// <summary>
     /// Five-step site check. Each step adds one SummeryData, and progress k shows entry k-1 on
-    /// SummeryUIS[k-1], so both lists must be in step order and SummeryDataS must be emptied before
+    /// SummeryUIS[k-1], so both lists must be in step order; ResetUI empties SummeryDataS before
     /// a rerun.
     /// </summary>
     class EffectThread : WorkThread
@@ -59,6 +59,7 @@ namespace EVSAREL
 
         public void ResetUI() 
         {
+            this.SummeryDataS.Clear();
             foreach (SummeryUI s in this.SummeryUIS) {
                 s.Summary.Content = string.Empty;
                 s.Detail.Content = string.Empty;

@@ -30,6 +30,18 @@ namespace EVSAREL
                 response.Close();
                 return Status;
             }
+            catch (WebException E)
+            {
+                //4xx、5xx的应答以异常返回，取其状态码
+                HttpWebResponse response = E.Response as HttpWebResponse;
+                if (response == null)
+                {
+                    return -1;
+                }
+                int Status = (int)response.StatusCode;
+                response.Close();
+                return Status;
+            }
             catch
             {
                 return -1;
@@ -94,7 +106,9 @@ namespace EVSAREL
             try
             {
                 string Domain = Param as string;
-                if (HttpStatus("http://" + Domain) != 200)
+                int Status = HttpStatus("http://" + Domain);
+                r.DetectResultInfo = Status.ToString();
+                if (Status != 200)
                 {
                     r.DetectResult = SiteDetectResultEnum.Warn;
                 }
@@ -137,7 +151,7 @@ namespace EVSAREL
                         r.DetectResultInfo = "否";
                         r.DetectResult = SiteDetectResultEnum.Warn;
                     }
-
+                    response.Close();
                 }
                 else
                 {
@@ -519,6 +533,7 @@ namespace EVSAREL
                 string Domain = Param as string;
                 HttpWebRequest request = WebRequest.Create("http://" + Domain) as
                     HttpWebRequest;
+                request.Headers[HttpRequestHeader.AcceptEncoding] = "gzip";
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 if (response.Headers["Content-Encoding"] != null && response.Headers["Content-Encoding"].ToLower().Contains("gzip"))
                 {
@@ -550,9 +565,33 @@ namespace EVSAREL
             SiteDetectResult r = new SiteDetectResult()
             {
                 DetectName = "是否设置缓存",
-                DetectResultInfo = "是",
+                DetectResultInfo = "",
                 DetectResult = SiteDetectResultEnum.Success
             };
+            try
+            {
+                string Domain = Param as string;
+                HttpWebRequest request = WebRequest.Create("http://" + Domain) as
+                    HttpWebRequest;
+                HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                string CacheControl = response.Headers["Cache-Control"];
+                if ((CacheControl != null && CacheControl.ToLower().Contains("max-age")) || response.Headers["Expires"] != null)
+                {
+                    r.DetectResultInfo = "是";
+                    r.DetectResult = SiteDetectResultEnum.Success;
+                }
+                else
+                {
+                    r.DetectResultInfo = "否";
+                    r.DetectResult = SiteDetectResultEnum.Warn;
+                }
+                response.Close();
+            }
+            catch
+            {
+                r.DetectResultInfo = "发生异常";
+                r.DetectResult = SiteDetectResultEnum.Failed;
+            }
             return r;
         }
 
@@ -577,7 +616,11 @@ namespace EVSAREL
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
                 System.IO.Stream s = response.GetResponseStream();
                 System.IO.StreamReader m_sr = new System.IO.StreamReader(s);
-                m_sr.ReadToEnd();
+                string m_html = m_sr.ReadToEnd();
+                //页面本身，加上每个src属性和每个带href的link标签各一次请求
+                int Count = 1 + new Regex("\\ssrc\\s*=\\s*[\"']", RegexOptions.IgnoreCase).Matches(m_html).Count
+                    + new Regex("<link\\s[^>]*href\\s*=", RegexOptions.IgnoreCase).Matches(m_html).Count;
+                r.DetectResultInfo = Count.ToString();
                 m_sr.Close();
                 s.Close();
                 response.Close();

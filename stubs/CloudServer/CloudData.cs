@@ -37,17 +37,16 @@ namespace CloudServer
             lock (entities)
             {
                 DataRow req = input.Tables[0].Rows[0];
-                string domain = req["Domain"].ToString();
                 switch (RequestType)
                 {
                     case RequestTypeEnum.CommonProcess:
-                        return CommonProcess(domain, req, input);
+                        return CommonProcess(req["Domain"].ToString(), req, input);
                     case RequestTypeEnum.GetKeywordsAndProductTitle:
-                        return Get(domain, "Keywords", new Dictionary<string, string>());
+                        return Get(req["Domain"].ToString(), "Keywords", new Dictionary<string, string>());
                     case RequestTypeEnum.GetLinkUnionSite:
-                        return Get(domain, "LinkUnionSite", new Dictionary<string, string>());
+                        return Get(req["Domain"].ToString(), "LinkUnionSite", new Dictionary<string, string>());
                     case RequestTypeEnum.SoftLinkReceive:
-                        return Get(domain, "Link", new Dictionary<string, string> {
+                        return Get(req["Domain"].ToString(), "Link", new Dictionary<string, string> {
                             { "Link", req["LinkUrl"].ToString() },
                             { "LinkType", req["LinkType"].ToString() } });
                     case RequestTypeEnum.Translate:

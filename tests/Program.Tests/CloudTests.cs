@@ -77,13 +77,16 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LoginIsRefused()
+        public void LoginAndRegisterAreRefused()
         {
             using (new Cloud())
             {
                 ClientInfo siteInfo;
                 Assert.Equal(0, CMSServerService.GetSiteInfo(Cloud.Domain, out siteInfo).ReturnVal);
                 Assert.Null(siteInfo);
+                ServerResult registered = CMSServerService.Register("客户", Cloud.Domain, "王先生", "010-12345678", 1, 1);
+                Assert.Equal(0, registered.ReturnVal);
+                Assert.Contains("替身", registered.ReturnStr);
             }
         }
 

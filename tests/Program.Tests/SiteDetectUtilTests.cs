@@ -6,7 +6,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// The site detect job's checks against sites served on loopback: www.good.test has robots.txt,
-    /// gzip, images with alt and a 301 from good.test; www.poor.test has none of them.
+    /// gzip when asked, cache headers, images with alt and a 301 from good.test; www.poor.test has none
+    /// of them; www.down.test answers 503.
     /// </summary>
     public class SiteDetectUtilTests
     {
@@ -18,7 +19,7 @@ namespace Program.Tests
                 bool good = host.EndsWith("good.test");
                 if (host == "www.down.test")
                 {
-                    response.StatusCode = 500;
+                    response.StatusCode = 503;
                 }
                 else if (request.Url.AbsolutePath == "/robots.txt")
                 {
@@ -30,8 +31,9 @@ namespace Program.Tests
                     response.StatusCode = 301;
                     response.RedirectLocation = "http://www.good.test/";
                 }
-                else if (good)
+                else if (good && (request.Headers["Accept-Encoding"] ?? "").Contains("gzip"))
                 {
+                    response.AddHeader("Cache-Control", "max-age=600");
                     response.AddHeader("Content-Encoding", "gzip");
                     using (var zip = new GZipStream(response.OutputStream, CompressionMode.Compress, true))
                     {
@@ -41,6 +43,7 @@ namespace Program.Tests
                 }
                 else
                 {
+                    if (good) response.AddHeader("Cache-Control", "max-age=600");
                     TestSite.Write(response, "<a href=\"/\"><img src=\"a.png\"></a><a href=\"/b\"><img src=\"b.png\" alt=\"B\"></a>");
                 }
             });
@@ -52,7 +55,9 @@ namespace Program.Tests
             using (Sites())
             {
                 Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.HTTPStatus("www.poor.test").DetectResult);
-                Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.HTTPStatus("www.down.test").DetectResult);
+                SiteDetectResult down = SiteDetectUtil.HTTPStatus("www.down.test");
+                Assert.Equal(SiteDetectResultEnum.Warn, down.DetectResult);
+                Assert.Equal("503", down.DetectResultInfo);
             }
         }
 
@@ -69,12 +74,32 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void GZipEnabledFollowsContentEncoding()
+        public void GZipEnabledAsksForGZip()
         {
             using (Sites())
             {
                 Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.GZipEnabled("www.good.test").DetectResult);
                 Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.GZipEnabled("www.poor.test").DetectResult);
+            }
+        }
+
+        [Fact]
+        public void BufferEnabledFollowsCacheHeaders()
+        {
+            using (Sites())
+            {
+                Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.BufferEnabled("www.good.test").DetectResult);
+                Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.BufferEnabled("www.poor.test").DetectResult);
+            }
+        }
+
+        [Fact]
+        public void RequestCountCountsThePageItsSourcesAndLinks()
+        {
+            using (new TestSite((request, response) => TestSite.Write(response, "<link rel=\"stylesheet\" href=\"a.css\"><script src=\"a.js\"></script>"
+                + "<img src=\"1.png\"><img src=\"2.png\" alt=\"2\"><img alt=\"3\" src=\"3.png\"><a href=\"/b\">b</a>")))
+            {
+                Assert.Equal("6", SiteDetectUtil.RequestCount("www.good.test").DetectResultInfo);
             }
         }
 
@@ -96,7 +121,8 @@ namespace Program.Tests
         {
             using (Sites())
             {
-                Assert.Equal("是", SiteDetectUtil.MovedPermanently("www.good.test").DetectResultInfo);
+                for (int scan = 0; scan < 3; scan++)
+                    Assert.Equal("是", SiteDetectUtil.MovedPermanently("www.good.test").DetectResultInfo);
                 SiteDetectResult none = SiteDetectUtil.MovedPermanently("www.poor.test");
                 Assert.Equal("否", none.DetectResultInfo);
                 Assert.Equal(SiteDetectResultEnum.Warn, none.DetectResult);
