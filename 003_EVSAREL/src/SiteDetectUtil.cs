@@ -100,7 +100,7 @@ namespace EVSAREL
             SiteDetectResult r = new SiteDetectResult()
             {
                 DetectName = "HTTP状态码",
-                DetectResultInfo = "200",
+                DetectResultInfo = "",
                 DetectResult = SiteDetectResultEnum.Success
             };
             try
