@@ -47,8 +47,9 @@ namespace WebServiceLib
 
         /// <summary>
         /// LinkUnion链接管理器的链接集（必须缓存起来以防链接不上时返回空字符串）
+        /// <para>多个请求同时使用，读写时锁定</para>
         /// </summary>
-        private static Dictionary<string, string> LinkDict;
+        private static readonly Dictionary<string, string> LinkDict = new Dictionary<string, string>();
 
         #region 取得链接相关
 
@@ -65,8 +66,6 @@ namespace WebServiceLib
         {
             string TextString = string.Empty;
 
-            if (LinkDict == null)
-                LinkDict = new Dictionary<string, string>();
             //取得缓存
             if (HttpContext.Current == null||HttpContext.Current.Cache["LinkUnion_" + LinkUrl] == null || HttpContext.Current.Cache["LinkUnion_" + LinkUrl].ToString() == string.Empty)
             {
@@ -112,9 +111,12 @@ namespace WebServiceLib
 
                 if (TextString == string.Empty)
                 {
-                    if (LinkDict.ContainsKey(LinkUrl))
+                    lock (LinkDict)
                     {
-                        TextString = LinkDict[LinkUrl];
+                        if (LinkDict.ContainsKey(LinkUrl))
+                        {
+                            TextString = LinkDict[LinkUrl];
+                        }
                     }
                     if (TextString == null || TextString == string.Empty)
                     {
@@ -123,8 +125,11 @@ namespace WebServiceLib
                 }
                 else
                 {
-                    LinkDict.Remove(LinkUrl);
-                    LinkDict.Add(LinkUrl, TextString);
+                    lock (LinkDict)
+                    {
+                        LinkDict.Remove(LinkUrl);
+                        LinkDict.Add(LinkUrl, TextString);
+                    }
 
                     //缓存一天
                     if (HttpContext.Current != null)
@@ -250,9 +255,12 @@ namespace WebServiceLib
 
             if (TextString == string.Empty)
             {
-                if (LinkDict != null && LinkDict.ContainsKey(LinkUrl))
+                lock (LinkDict)
                 {
-                    TextString = LinkDict[LinkUrl];
+                    if (LinkDict.ContainsKey(LinkUrl))
+                    {
+                        TextString = LinkDict[LinkUrl];
+                    }
                 }
                 if (TextString == null || TextString == string.Empty)
                 {
