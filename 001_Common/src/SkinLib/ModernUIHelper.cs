@@ -41,8 +41,9 @@ namespace SkinLib
         }
 
         /// <summary>
-        /// Returns true only if the process ends up per-monitor aware. A process that is already
-        /// system-aware returns false and is left unchanged.
+        /// Returns true if the process ends up per-monitor aware, or, on systems older than Windows
+        /// 8.1 that have no per-monitor awareness, if it is made system-aware. A process that is
+        /// already system-aware returns false and is left unchanged.
         /// </summary>
         public static bool TrySetPerMonitorDpiAware()
         {
@@ -51,7 +52,8 @@ namespace SkinLib
             {
                 if (OSVersionHelper.IsWindows8Point1OrGreater)
                     return NativeMethods.SetProcessDpiAwareness(ProcessDpiAwareness.PerMonitorDpiAware) == 0;
-                return NativeMethods.SetProcessDPIAware() == 0;
+                // SetProcessDPIAware returns a BOOL, nonzero on success.
+                return NativeMethods.SetProcessDPIAware() != 0;
             }
             return dpiAwereness == ProcessDpiAwareness.PerMonitorDpiAware;
         }
