@@ -25,16 +25,13 @@ namespace EVSAREL
             {
                 try
                 {
-                    //先结束现有的update进程
+                    //先结束本目录下现有的update进程，其它目录的同名进程不管
                     Process[] m_prs = null;
-                    while ((m_prs = Process.GetProcessesByName("Update")).Length > 0)
+                    while ((m_prs = Array.FindAll(Process.GetProcessesByName("Update"), m_p => m_p.MainModule.FileName == (AppDomain.CurrentDomain.BaseDirectory + "Update.exe"))).Length > 0)
                     {
                         foreach (Process m_p in m_prs)
                         {
-                            if (m_p.MainModule.FileName == (AppDomain.CurrentDomain.BaseDirectory + "Update.exe"))
-                            {
-                                m_p.Kill();
-                            }
+                            m_p.Kill();
                         }
                         System.Threading.Thread.Sleep(250);
                     }
@@ -51,6 +48,7 @@ namespace EVSAREL
                 {
                     MessageBox.Show("自动更新程序升级失败，请重新安装本软件！", "严重错误", MessageBoxButton.OK, MessageBoxImage.Error);
                     Shutdown();
+                    return;
                 }
             }
             if (AskForUpdate())
@@ -116,7 +114,8 @@ namespace EVSAREL
                     }
                     else
                     {
-                        return false;
+                        //强制更新不能跳过，同样启动更新程序
+                        return IsForce;
                     }
                 }
                 else { return false; }

@@ -268,27 +268,26 @@ namespace EVSAREL
             if (e.ProgressPercentage == 1)
             {
                 this.SummeryUIS[i].WB.Url = new Uri("http://" + Common.ProductConfig.ProductInfo.ServerDomain + "/Desktop/MaintainArticle.aspx?domain=" + MainWindow.clientInfo.DomainName);
-                // Each status line names the next step to run; its order, including the text for
-                // steps 3 and 4, does not follow the step order.
+                // Each status line names the next step to run, in the step order.
                 this.ThreadStateLabel.Content = "正在检测软文联播信息";
                 this.SummeryUIS[i].tabItem.IsEnabled = true;
             }
             if (e.ProgressPercentage == 2)
             {
                 this.SummeryUIS[i].WB.Url = new Uri("http://" + Common.ProductConfig.ProductInfo.ServerDomain + "/Desktop/SoftArticlePub.aspx?domain=" + MainWindow.clientInfo.DomainName);
-                this.ThreadStateLabel.Content = "正在检测品牌推广信息";
+                this.ThreadStateLabel.Content = "正在检测链接推送信息";
                 this.SummeryUIS[i].tabItem.IsEnabled = true;
             }
             if (e.ProgressPercentage == 3)
             {
                 this.SummeryUIS[i].WB.Url = new Uri("http://" + Common.ProductConfig.ProductInfo.ServerDomain + "/Desktop/Links.aspx?domain=" + MainWindow.clientInfo.DomainName);
-                this.ThreadStateLabel.Content = "正在检测链接推送信息";
+                this.ThreadStateLabel.Content = "正在检测商机发布信息";
                 this.SummeryUIS[i].tabItem.IsEnabled = true;
             }
             if (e.ProgressPercentage == 4)
             {
                 this.SummeryUIS[i].WB.Url = new Uri("http://" + Common.ProductConfig.ProductInfo.ServerDomain + "/Desktop/News.aspx?domain=" + MainWindow.clientInfo.DomainName);
-                this.ThreadStateLabel.Content = "正在检测商机发布信息";
+                this.ThreadStateLabel.Content = "正在检测品牌推广信息";
                 this.SummeryUIS[i].tabItem.IsEnabled = true;
             }
             if (e.ProgressPercentage == 5)

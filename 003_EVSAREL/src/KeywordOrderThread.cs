@@ -51,7 +51,7 @@ namespace EVSAREL
                 EngineList.Add("Baidu", new KeywordOrderInfo("百度",
                                                              Encoding.UTF8,
                                                              "http://www.baidu.com/s?wd={0}&pn={1}0",
-                                                             @"<a.*class=\""(c-showurl|g)\"".*>.*?</a>",
+                                                             @"<a[^>]*class=\""(c-showurl|g)\""[^>]*>.*?</a>",
                                                              0,
                                                              10
                                                              )
@@ -61,7 +61,7 @@ namespace EVSAREL
                                                                     "百度移动",
                                                                     Encoding.UTF8,
                                                                     "http://m.baidu.com/s?word={0}&pn={1}0",
-                                                                    @"<div class=""c-showurl.*"">.*?</div>",
+                                                                    @"<div class=""c-showurl[^""]*"">.*?</div>",
                                                                     0,
                                                                     10
                                                                     )
@@ -232,16 +232,17 @@ namespace EVSAREL
                     {
                         string f = dlg.FileName;
                         StringBuilder builder = new StringBuilder();
-                        // The writer is only closed on the success path; if writing throws, the
+                        // The writer is closed whether or not writing throws; on a failure the
                         // catch shows the failure message.
-                        StreamWriter sw = new StreamWriter(f, false, Encoding.Unicode);
-                        builder.AppendLine("关键词\t引擎名称\t排名情况\t排名详情");
-                        for (int i = 0; i < ResultList.Count; i++)
+                        using (StreamWriter sw = new StreamWriter(f, false, Encoding.Unicode))
                         {
-                            builder.AppendLine(ResultList[i].Keyword + "\t" + ResultList[i].EngineName + "\t" + ResultList[i].FindInfo + "\t" + ResultList[i].FindPageUrl);
+                            builder.AppendLine("关键词\t引擎名称\t排名情况\t排名详情");
+                            for (int i = 0; i < ResultList.Count; i++)
+                            {
+                                builder.AppendLine(ResultList[i].Keyword + "\t" + ResultList[i].EngineName + "\t" + ResultList[i].FindInfo + "\t" + ResultList[i].FindPageUrl);
+                            }
+                            sw.Write(builder.ToString());
                         }
-                        sw.Write(builder.ToString());
-                        sw.Close();
                         MessageBox.Show("文件已导出至" + f + "！", "导出文件", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     }
                     catch (Exception)
@@ -292,8 +293,8 @@ namespace EVSAREL
             else if (e.ProgressPercentage == -1)
             {
 
+                // ThreadResultList was emptied by the worker before it reported -1.
                 ResultList.Clear();
-                ThreadResultList.Clear();
                 // Each keyword is checked once per engine, so the bar's total is keywords times
                 // engines.
                 progressBar.Maximum = SelectKeywordList.Count * SelectEngineList.Count;
@@ -323,10 +324,11 @@ namespace EVSAREL
             if (KeywordsGot)
             {
                 Trace.WriteLine("获取关键词信息");
-                // The short pause lets the UI run its -1 reset before the first result index
-                // arrives, because ReportProgress only posts the update and does not wait for it.
+                // ThreadResultList is emptied here, on the worker, so a result added before the UI
+                // runs its -1 reset is kept; the posted updates run in order, so ResultList is
+                // cleared before the first result index arrives.
+                this.ThreadResultList.Clear();
                 backgroundworker.ReportProgress(-1);
-                Thread.Sleep(50);
                 Trace.WriteLine("SelectKeywordList.Count=" + SelectKeywordList.Count);
                 for (int i = 0; i < SelectKeywordList.Count; i++)
                 {
@@ -479,13 +481,14 @@ namespace EVSAREL
             MatchCollection mc;
             string strurl = "";
             KeywordInfo.Keyword = Keyword;
-            string pty1 = WebDomain;
-            string pty2 = WebDomain;
-            string pty3 = "http://" + WebDomain;
+            // The page text is lower-cased before it is searched, so the domain is too.
+            string pty1 = WebDomain.ToLower();
+            string pty2 = WebDomain.ToLower();
+            string pty3 = "http://" + WebDomain.ToLower();
             if (WebDomain.ToLower().StartsWith("www."))
             {
-                pty1 = ">" + WebDomain.Substring(4);
-                pty2 = ">" + WebDomain;
+                pty1 = ">" + WebDomain.Substring(4).ToLower();
+                pty2 = ">" + WebDomain.ToLower();
             }
             try
             {

@@ -88,19 +88,12 @@ namespace EVSAREL
 
         void LoginThread(string domain, string serialnum, bool? rememberme, bool? autologin)
         {
-            Storyboard st = this.FindResource("LoadHeadStoryboard") as Storyboard;
+            //资源只能在界面线程中查找
+            Storyboard st = this.Dispatcher.Invoke(() => this.FindResource("LoadHeadStoryboard") as Storyboard);
             bool Result = false;
 
             if (IsDomainName(domain))
             {
-                if (domain != MainWindow.appConfig.DomainName)
-                {
-                    //修改域名时，清空管理员账户
-                    MainWindow.appConfig.AdminName = "";
-                    MainWindow.appConfig.AdminPass = "";
-                    MainWindow.appConfig.CNZZCode = "";
-                    MainWindow.appConfig.CNZZPassword = "";
-                }
                 MainWindow.appConfig.AutoLogin = autologin == true && autologin.HasValue == true;
                 MainWindow.appConfig.RemeberSerialNumber = rememberme == true && rememberme.HasValue == true;
 
@@ -112,7 +105,14 @@ namespace EVSAREL
                     {
                         if (clientinfo.SerialNumber == serialnum)
                         {
-
+                            if (domain != MainWindow.appConfig.DomainName)
+                            {
+                                //登录到另一个域名时，清空管理员账户
+                                MainWindow.appConfig.AdminName = "";
+                                MainWindow.appConfig.AdminPass = "";
+                                MainWindow.appConfig.CNZZCode = "";
+                                MainWindow.appConfig.CNZZPassword = "";
+                            }
                             MainWindow.appConfig.DomainName = clientinfo.DomainName;
                             MainWindow.appConfig.SerialNumber = clientinfo.SerialNumber;
                             MainWindow.clientInfo = clientinfo;

@@ -56,15 +56,11 @@ namespace EVSAREL
         /// <returns></returns>
         private static bool ContentFound(string Url, string Regex)
         {
-            try
-            {
-                string m_content = HttpUtil.QueryString(Url, null);
-                Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                MatchCollection m_res = r.Matches(m_content);
-                return m_res.Count > 0;
-            }
-            catch { return false; }
-
+            //取网页失败时抛出异常，由检测项报告检测异常
+            string m_content = HttpUtil.QueryString(Url, null);
+            Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            MatchCollection m_res = r.Matches(m_content);
+            return m_res.Count > 0;
         }
 
         /// <summary>
@@ -75,14 +71,11 @@ namespace EVSAREL
         /// <returns></returns>
         private static MatchCollection ContentMatch(string Url, string Regex)
         {
-            try
-            {
-                string m_content = HttpUtil.QueryString(Url, null);
-                Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-                MatchCollection m_res = r.Matches(m_content);
-                return m_res;
-            }
-            catch { return null; }
+            //取网页失败时抛出异常，由检测项报告检测异常
+            string m_content = HttpUtil.QueryString(Url, null);
+            Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            MatchCollection m_res = r.Matches(m_content);
+            return m_res;
       }
         #endregion
 
@@ -181,9 +174,15 @@ namespace EVSAREL
                 DetectResult = SiteDetectResultEnum.Success
             };
             string Url = "http://" + (Param as string) + "/robots.txt";
-            if (HttpStatus(Url) == 200)
+            int Status = HttpStatus(Url);
+            if (Status == 200)
             {
                 r.DetectResultInfo = "存在";
+            }
+            else if (Status == -1)
+            {
+                r.DetectResultInfo = "发生异常";
+                r.DetectResult = SiteDetectResultEnum.Failed;
             }
             else
             {
@@ -211,8 +210,11 @@ namespace EVSAREL
                 string Domain = Param as string;
                 if (Domain.StartsWith("www."))
                 {
-                    Ping p = new Ping();
-                    PingReply reply = p.Send("ExtensiveDomain." + Domain.Substring(4));
+                    PingReply reply;
+                    using (Ping p = new Ping())
+                    {
+                        reply = p.Send("ExtensiveDomain." + Domain.Substring(4));
+                    }
                     if (reply.Status == IPStatus.Success)
                     {
                         r.DetectResult = SiteDetectResultEnum.Success;
@@ -408,6 +410,11 @@ namespace EVSAREL
                         {
                             r.DetectResult = SiteDetectResultEnum.Success;
                             r.DetectResultInfo = Count.ToString();
+                        }
+                        else
+                        {
+                            r.DetectResult = SiteDetectResultEnum.Warn;
+                            r.DetectResultInfo = "无收录数量";
                         }
                     }
                     else
@@ -692,7 +699,8 @@ namespace EVSAREL
                 string Domain = Param as string;
                 if (Domain.ToLower().StartsWith("www"))
                 {
-                    if (HttpStatus("http://" + Domain) != 200)
+                    //适配移动端的网页设置viewport
+                    if (!ContentFound("http://" + Domain, "<meta[^>]*name\\s*=\\s*[\"']?viewport"))
                     {
                         r.DetectResultInfo = "该网页不适合在移动端展现";
                         r.DetectResult = SiteDetectResultEnum.Warn;

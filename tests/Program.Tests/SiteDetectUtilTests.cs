@@ -6,8 +6,8 @@ namespace Program.Tests
 {
     /// <summary>
     /// The site detect job's checks against sites served on loopback: www.good.test has robots.txt,
-    /// gzip when asked, cache headers, images with alt and a 301 from good.test; www.poor.test has none
-    /// of them; www.down.test answers 503.
+    /// gzip when asked, cache headers, a viewport, images with alt and a 301 from good.test;
+    /// www.poor.test has none of them; www.down.test answers 503.
     /// </summary>
     public class SiteDetectUtilTests
     {
@@ -44,7 +44,7 @@ namespace Program.Tests
                 else
                 {
                     if (good) response.AddHeader("Cache-Control", "max-age=600");
-                    TestSite.Write(response, "<a href=\"/\"><img src=\"a.png\"></a><a href=\"/b\"><img src=\"b.png\" alt=\"B\"></a>");
+                    TestSite.Write(response, (good ? "<meta name=\"viewport\" content=\"width=device-width\">" : "") + "<a href=\"/\"><img src=\"a.png\"></a><a href=\"/b\"><img src=\"b.png\" alt=\"B\"></a>");
                 }
             });
         }
@@ -70,6 +70,26 @@ namespace Program.Tests
                 SiteDetectResult missing = SiteDetectUtil.RobotsExists("www.poor.test");
                 Assert.Equal("不存在", missing.DetectResultInfo);
                 Assert.Equal(SiteDetectResultEnum.Warn, missing.DetectResult);
+            }
+        }
+
+        [Fact]
+        public void ChecksReportFailureWhenTheSiteCannotBeReached()
+        {
+            Proxy.PointAt(Proxy.FreePort());
+            Assert.Equal(SiteDetectResultEnum.Failed, SiteDetectUtil.RobotsExists("www.good.test").DetectResult);
+            Assert.Equal(SiteDetectResultEnum.Failed, SiteDetectUtil.BaiduShoulu("www.good.test").DetectResult);
+            Assert.Equal(SiteDetectResultEnum.Failed, SiteDetectUtil.IndexImgAlt("www.good.test").DetectResult);
+            Assert.Equal(SiteDetectResultEnum.Failed, SiteDetectUtil.MobileSiteSupport("www.good.test").DetectResult);
+        }
+
+        [Fact]
+        public void MobileSiteSupportLooksForAViewport()
+        {
+            using (Sites())
+            {
+                Assert.Equal(SiteDetectResultEnum.Success, SiteDetectUtil.MobileSiteSupport("www.good.test").DetectResult);
+                Assert.Equal(SiteDetectResultEnum.Warn, SiteDetectUtil.MobileSiteSupport("www.poor.test").DetectResult);
             }
         }
 

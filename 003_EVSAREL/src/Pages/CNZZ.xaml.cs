@@ -80,17 +80,17 @@ namespace EVSAREL.Pages
                     LoginSuccessed = true;
                     if (MainWindow.appConfig.CNZZCode != "" && MainWindow.appConfig.CNZZPassword != "")
                     {
-                        Config.SaveConfig(MainWindow.appConfig);
+                        if (!Config.SaveConfig(MainWindow.appConfig))
+                            MessageBox.Show("配置保存失败！" + EncryptConfig.ErrorStr, "保存配置", MessageBoxButton.OK, MessageBoxImage.Stop);
                     }
 
                     System.Diagnostics.Trace.WriteLine("LoginSucess");
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-
+                MessageBox.Show("CNZZ登录失败！" + ex.Message, "CNZZ统计", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
         }
 

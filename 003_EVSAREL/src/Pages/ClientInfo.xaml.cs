@@ -233,10 +233,10 @@ namespace EVSAREL.Pages
           DateTime dtBaidu=DateTime.Now.AddDays(-30);
           if (mc.Count > 0)
           { for (int i = 0; i < mc.Count; i++)
-            { if (mc[i].Value.ToLower().Contains(WebDomain) && mc[i].Groups["SnapDate"].Length > 0)
+            { if (mc[i].Value.ToLower().Contains(WebDomain.ToLower()) && mc[i].Groups["SnapDate"].Length > 0)
               { strTime = mc[i].Groups["SnapDate"].Value.Replace("&nbsp;","");
-                // DateTime.Parse throws if the captured text is not a readable date.
-                dtBaidu = DateTime.Parse(strTime);
+                // Text that is not a readable date gives DateTime.MinValue, which scores as stale.
+                DateTime.TryParse(strTime, out dtBaidu);
                 break;
               }
             }

@@ -20,6 +20,10 @@ namespace EVSAREL.Pages
         /// </summary>
         System.Action thread;
         /// <summary>
+        /// The load now running; refresh starts no second load while it runs.
+        /// </summary>
+        System.IAsyncResult loading;
+        /// <summary>
         /// Bound as ItemsSource, so it may only be changed on the UI thread; the worker always goes
         /// through the Dispatcher to touch it.
         /// </summary>
@@ -34,7 +38,7 @@ namespace EVSAREL.Pages
                 new MessageCenterUser().ShowDialog();
             }
             this.thread = new System.Action(ListMessageThread);
-            this.thread.BeginInvoke(null, null);
+            this.loading = this.thread.BeginInvoke(null, null);
         }
 
         private void ListMessageThread() 
@@ -132,10 +136,14 @@ namespace EVSAREL.Pages
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            if (!this.loading.IsCompleted)
+            {
+                return;
+            }
             this.btnRefresh.Content = "稍等";
             // Forces the new "稍等" text to be laid out before the background load begins.
             this.UpdateLayout();
-            this.thread.BeginInvoke(null, null);
+            this.loading = this.thread.BeginInvoke(null, null);
         }
     }
 }
