@@ -482,13 +482,14 @@ namespace EVSAREL
             string strurl = "";
             KeywordInfo.Keyword = Keyword;
             // The page text is lower-cased before it is searched, so the domain is too.
-            string pty1 = WebDomain.ToLower();
-            string pty2 = WebDomain.ToLower();
-            string pty3 = "http://" + WebDomain.ToLower();
-            if (WebDomain.ToLower().StartsWith("www."))
+            string domain = WebDomain.ToLower();
+            string pty1 = domain;
+            string pty2 = domain;
+            string pty3 = "http://" + domain;
+            if (domain.StartsWith("www."))
             {
-                pty1 = ">" + WebDomain.Substring(4).ToLower();
-                pty2 = ">" + WebDomain.ToLower();
+                pty1 = ">" + domain.Substring(4);
+                pty2 = ">" + domain;
             }
             try
             {

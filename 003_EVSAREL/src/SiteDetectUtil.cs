@@ -56,11 +56,7 @@ namespace EVSAREL
         /// <returns></returns>
         private static bool ContentFound(string Url, string Regex)
         {
-            //取网页失败时抛出异常，由检测项报告检测异常
-            string m_content = HttpUtil.QueryString(Url, null);
-            Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            MatchCollection m_res = r.Matches(m_content);
-            return m_res.Count > 0;
+            return ContentMatch(Url, Regex).Count > 0;
         }
 
         /// <summary>
@@ -292,7 +288,7 @@ namespace EVSAREL
             {
                 string Domain = Param as string;
                 MatchCollection Col = ContentMatch(string.Format(BaiduSiteUrlFmt,Domain), "<div.*class=\"result c-container \" id=\\\"2\\\".*>.*?</div>");
-                if (Col != null && Col.Count > 0)
+                if (Col.Count > 0)
                 {
                     if (Col[0].Value.Contains(Domain))
                     {
@@ -337,7 +333,7 @@ namespace EVSAREL
                 string Domain = Param as string;
 
                 MatchCollection Col = ContentMatch(string.Format(BaiduSiteUrlFmt,Domain), "<div.*class=\\\"(result-op|c-border).*\\\".*>.*?</div>");
-                if (Col != null && Col.Count > 0)
+                if (Col.Count > 0)
                 {
                     string pattern = "<b style=\"color:#333\">(?<Count>.*)</b>";
                     string html = Col[0].Value;
@@ -395,7 +391,7 @@ namespace EVSAREL
             {
                 string Domain = Param as string;
                 MatchCollection Col = ContentMatch("http://www.so.com/s?q=site:" + Domain, "<p.*class=\\\"(ws-total)\\\".*>.*?</p>");
-                if (Col != null && Col.Count > 0)
+                if (Col.Count > 0)
                 {
                     string pattern = "找到相关结果约(?<Count>.*)个";
                     string html = Col[0].Value;
@@ -454,7 +450,7 @@ namespace EVSAREL
             {
                 string Domain = Param as string;
                 MatchCollection Col = ContentMatch("http://" + Domain, "<a[^>]*>(((?'Open'<img)[^<>]*)+((?'-Open'>)[^<>]*)+)*(?(Open)(?!))</a>");
-                if (Col != null && Col.Count > 0)
+                if (Col.Count > 0)
                 {
                     r.DetectResult = SiteDetectResultEnum.Success;
                     r.DetectResultInfo = "是";
