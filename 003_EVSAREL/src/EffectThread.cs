@@ -178,10 +178,10 @@ namespace EVSAREL
                 DataSet ds = result.Data as DataSet;
                 DataTable dt = ds.Tables[0];
                 // The count is the number of rows returned, not a value read from the data.
-                int Ccount = Convert.ToInt32(dt.Rows.Count);
+                int PlatformCount = dt.Rows.Count;
                 SummeryDataS.Add(new SummeryData()
                 {
-                    Summary = "商机发布引擎正常，战云可发布商机平台新增至" + Ccount + "个",
+                    Summary = "商机发布引擎正常，战云可发布商机平台新增至" + PlatformCount + "个",
                     Detail = "点击查看详情可以查看行网推广内容",
                     Btn = "查看详情",
                     BtnEnable = true
@@ -208,10 +208,10 @@ namespace EVSAREL
             {
                 DataSet ds = result.Data as DataSet;
                 DataTable dt = ds.Tables[0];
-                int Ccount = Convert.ToInt32(dt.Rows.Count);
+                int PlatformCount = dt.Rows.Count;
                 SummeryDataS.Add(new SummeryData()
                 {
-                    Summary = "全网优秀品牌推广资源平台精选" + Ccount + "家深度合作",
+                    Summary = "全网优秀品牌推广资源平台精选" + PlatformCount + "家深度合作",
                     Detail = "点击查看详情可以查看品牌推广详情",
                     Btn = "查看详情",
                     BtnEnable = true

@@ -273,7 +273,7 @@ namespace EVSAREL
                     // Results come out keyword by keyword, one per engine, so (index + 1 +
                     // engines) / engines - 1 gives the keyword. With 3 engines, index 5 gives
                     // (5+1+3)/3-1 = 2, which is the third keyword.
-                    int keywordIndex = Convert.ToInt32((e.ProgressPercentage + 1 + SelectEngineList.Count) / SelectEngineList.Count) - 1;
+                    int keywordIndex = (e.ProgressPercentage + 1 + SelectEngineList.Count) / SelectEngineList.Count - 1;
                     keywordIndex = Math.Min(keywordIndex, SelectKeywordList.Count - 1);
                     if (startpage <= SelectKeywordList.Count - 1)
                         stateLabel.Content = "正在检测关键字[" + SelectKeywordList[keywordIndex] + "]的排名，请稍候...";

@@ -16,7 +16,7 @@ namespace SkinLib
                 // A null value means design mode has not been checked yet. After the first read,
                 // the result is cached for the life of the process.
                 if (!ModernUIHelper.isInDesignMode.HasValue)
-                    ModernUIHelper.isInDesignMode = new bool?(DesignerProperties.GetIsInDesignMode(new DependencyObject()));
+                    ModernUIHelper.isInDesignMode = DesignerProperties.GetIsInDesignMode(new DependencyObject());
                 return ModernUIHelper.isInDesignMode.Value;
             }
         }
@@ -27,9 +27,9 @@ namespace SkinLib
             {
                 ProcessDpiAwareness awareness;
                 // The call returns an HRESULT. Any nonzero value is thrown as a Win32Exception.
-                int processDpiAwareness = (int)NativeMethods.GetProcessDpiAwareness(IntPtr.Zero, out awareness);
-                if (processDpiAwareness != 0)
-                    throw new Win32Exception(processDpiAwareness);
+                int hresult = NativeMethods.GetProcessDpiAwareness(IntPtr.Zero, out awareness);
+                if (hresult != 0)
+                    throw new Win32Exception(hresult);
                 return awareness;
             }
             // Systems older than Vista are reported as system-aware.
