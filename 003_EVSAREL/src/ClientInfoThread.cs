@@ -171,7 +171,7 @@ namespace EVSAREL
                 }
                 // This adds to the label even when there are no articles, so the label then holds
                 // only the advice text.
-                LatestArticleTimeLabel.Content += productName + "建议您：原创的新闻更有利于提升排名！"; ;
+                LatestArticleTimeLabel.Content += productName + "建议您：原创的新闻更有利于提升排名！";
 
             }
             if (e.ProgressPercentage == 2 && Form != null)
@@ -194,7 +194,7 @@ namespace EVSAREL
                 {
                     ProductResult.Text = "您还没有添加产品。";
                 }
-                LatestProductTimeLabel.Content += productName + "建议您：完善的内容和区域推广能很有效的为你推广产品！"; ;
+                LatestProductTimeLabel.Content += productName + "建议您：完善的内容和区域推广能很有效的为你推广产品！";
             }
             if (e.ProgressPercentage == 3 && Form != null)
             {
@@ -239,11 +239,8 @@ namespace EVSAREL
             }
             if (result)
             {
-                if (result)
-                {
-                    this.progressBar.Value = 0;
-                    this.StartButton.Content = "停止检测";
-                }
+                this.progressBar.Value = 0;
+                this.StartButton.Content = "停止检测";
             }
             return result;
         }

@@ -325,12 +325,9 @@ namespace EVSAREL
             }
             if (result)
             {
-                if (result)
-                {
-                    this.progressBar.Value = 0;
-                    // The button acts as a toggle; OnRunWorkerCompleted sets its text back.
-                    this.StartButton.Content = "停止检测";
-                }
+                this.progressBar.Value = 0;
+                // The button acts as a toggle; OnRunWorkerCompleted sets its text back.
+                this.StartButton.Content = "停止检测";
             }
             return result;
         }

@@ -179,19 +179,16 @@ namespace EVSAREL
             bool result = base.Start();
             if (result)
             {
-                if (result)
-                {
-                    scanButton = TabUI.FindName("Scan_" + this.EngineName) as Button;
-                    stateLabel = TabUI.FindName("State_" + this.EngineName) as Label;
-                    progressBar = TabUI.FindName("Progress_" + this.EngineName) as ProgressBar;
-                    storyBoard = TabUI.FindResource("ST_" + this.EngineName) as Storyboard;
-                    this.resultList = TabUI.FindName("Result_" + this.EngineName) as ItemsControl;
-                    this.resultList.ItemsSource = this.ResultList;
-                    storyBoard.Begin();
-                    stateLabel.Content = "开始检测";
-                    scanButton.Content = "停止检测";
-                    progressBar.Value = 0;
-                }
+                scanButton = TabUI.FindName("Scan_" + this.EngineName) as Button;
+                stateLabel = TabUI.FindName("State_" + this.EngineName) as Label;
+                progressBar = TabUI.FindName("Progress_" + this.EngineName) as ProgressBar;
+                storyBoard = TabUI.FindResource("ST_" + this.EngineName) as Storyboard;
+                this.resultList = TabUI.FindName("Result_" + this.EngineName) as ItemsControl;
+                this.resultList.ItemsSource = this.ResultList;
+                storyBoard.Begin();
+                stateLabel.Content = "开始检测";
+                scanButton.Content = "停止检测";
+                progressBar.Value = 0;
             }
             return result;
         }
