@@ -96,7 +96,7 @@ namespace EVSAREL
                 m_doc.LoadXml(m_content);
 
                 Version m_ver = new Version(m_doc.DocumentElement.ChildNodes[0].InnerText);
-                string m_content1 = m_doc.DocumentElement.ChildNodes[1].InnerText;
+                string m_updateContent = m_doc.DocumentElement.ChildNodes[1].InnerText;
                 string m_time = m_doc.DocumentElement.ChildNodes[2].InnerText;
                 bool IsForce = bool.Parse(m_doc.DocumentElement.ChildNodes[3].InnerText);
 
@@ -106,7 +106,7 @@ namespace EVSAREL
                 {
                     UpdateWindow win = new UpdateWindow();
                     win.Title = "发现新版本，是否更新";
-                    win.SetUpdateInfo("最新版本：" + m_ver.ToString() + "\r\n发布日期：" + m_time + "\r\n更新内容：\r\n" + m_content1);
+                    win.SetUpdateInfo("最新版本：" + m_ver.ToString() + "\r\n发布日期：" + m_time + "\r\n更新内容：\r\n" + m_updateContent);
                     bool? m_result = win.ShowDialog();
                     if (m_result.GetValueOrDefault() && m_result.HasValue)
                     {

@@ -70,8 +70,7 @@ namespace EVSAREL
             //取网页失败时抛出异常，由检测项报告检测异常
             string m_content = HttpUtil.QueryString(Url, null);
             Regex r = new Regex(Regex, RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            MatchCollection m_res = r.Matches(m_content);
-            return m_res;
+            return r.Matches(m_content);
       }
         #endregion
 

@@ -116,15 +116,15 @@ namespace EVSAREL.Pages
             };
             for (int i = 0; i < grids.Length; i++)
             {
-                var WFH_KR = new WindowsFormsHost();
+                var winHost = new WindowsFormsHost();
                 webBrowsers[i].IsWebBrowserContextMenuEnabled = false;
                 webBrowsers[i].ScriptErrorsSuppressed = false;
                 webBrowsers[i].ProgressChanged += new WebBrowserProgressChangedEventHandler(web_ProgressChanged);
                 webBrowsers[i].DocumentCompleted += new WebBrowserDocumentCompletedEventHandler(web_DocumentCompleted);
-                WFH_KR.Child = webBrowsers[i];
-                grids[i].Children.Add(WFH_KR);
+                winHost.Child = webBrowsers[i];
+                grids[i].Children.Add(winHost);
                 // Row 1 is the star-sized row, below the thin progress bar in row 0.
-                WFH_KR.SetValue(Grid.RowProperty, 1);
+                winHost.SetValue(Grid.RowProperty, 1);
             }
         }
 
